@@ -1,0 +1,9 @@
+namespace Solredex.CC.Protocol
+{
+    public class LoginTokenReply
+    {
+        public LoginTokenReply()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Solredex.CC.Protocol
+{
+    public class LoginTokenRequest
+    {
+        public LoginTokenRequest()
+        {
+        }
+    }
+}

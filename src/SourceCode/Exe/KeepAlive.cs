@@ -1,0 +1,10 @@
+namespace Solredex.CC.Protocol
+{
+    public class KeepAlive
+    {
+        public KeepAlive()
+        {
+        }
+    }
+
+}
