@@ -25,6 +25,8 @@ namespace Solredex.CC.Protocol
                 throw new System.ArgumentNullException();
             }
             ms.Seek(start, System.IO.SeekOrigin.Begin);
+            byte[] bytes = BitConverter.GetBytes(m_ReplyCode);
+            ms.Write(bytes, 0, bytes.Length);
 
             ms.Flush();
             ms.Position = 0;
@@ -41,8 +43,9 @@ namespace Solredex.CC.Protocol
             ms.Seek(start, System.IO.SeekOrigin.Begin);
             long len = start;
 
-
-
+            byte[] bytes = BitConverter.GetBytes(m_ReplyCode);
+            len += ms.Read(bytes, 0, bytes.Length);
+            m_ReplyCode = BitConverter.ToUInt16(bytes, 0);
 
             ms.Flush();
             ms.Position = 0;
