@@ -186,19 +186,18 @@ namespace Solredex.CC.Protocol
             {
                 System.IO.MemoryStream mems = new System.IO.MemoryStream(value);
                 mems.Position = 0;
-                long len = 0;
                 
                 uint tmp = 0;
                 byte[] bytes = BitConverter.GetBytes((ushort)tmp);
-                len += mems.Read(bytes, 0, bytes.Length);
+                mems.Read(bytes, 0, bytes.Length);
                 tmp = BitConverter.ToUInt16(bytes, 0);
                 uint style = (tmp & 0x0fu);
-                float size = (float)((tmp >> 4) & 0xffu);
+                float size = (tmp >> 4) & 0xffu;
                 uint unit = (tmp >> 12) & 0x0fu;
 
                 tmp = 0;
                 bytes = BitConverter.GetBytes(tmp);
-                len += mems.Read(bytes, 0, bytes.Length);
+                mems.Read(bytes, 0, bytes.Length);
                 tmp = BitConverter.ToUInt32(bytes, 0);
                 byte blue = Convert.ToByte(tmp & 0xff);
                 byte green = Convert.ToByte((tmp >> 8) & 0xff);
@@ -207,7 +206,7 @@ namespace Solredex.CC.Protocol
                 m_FontColor = System.Drawing.Color.FromArgb(alpha, red, green, blue);
 
                 bytes = BitConverter.GetBytes((ushort)tmp);
-                len += mems.Read(bytes, 0, bytes.Length);
+                mems.Read(bytes, 0, bytes.Length);
                 tmp = BitConverter.ToUInt16(bytes, 0);
                 m_Encode = System.Text.Encoding.GetEncoding((int)tmp);
 
